@@ -94,7 +94,7 @@ namespace BRGCallInstall
 
         // The tool is not waited on and its exit code is not checked. Only a failure to start
         // aborts, with an InstallException that carries the command line.
-        Process.Start( lPsInfo );
+        using ( Process.Start( lPsInfo ) ) { }
       }
       catch ( Exception e )
       {

@@ -193,12 +193,14 @@ namespace lorrevia.com.Bridge.Install
 
         // Only standard error is captured, for the exception message. Start waits for the child to
         // exit, so ExitCode is ready right after it.
-        ProcessRedirect lProcess = new ProcessRedirect( false, true );
-        lProcess.StartInfo.FileName = lExeName;
-        lProcess.StartInfo.Arguments = lArguments;
+        using ( ProcessRedirect lProcess = new ProcessRedirect( false, true ) )
+        {
+          lProcess.StartInfo.FileName = lExeName;
+          lProcess.StartInfo.Arguments = lArguments;
 
-        lProcess.Start();
-        if ( 0 != lProcess.ExitCode ) throw new InstallException( lProcess.StandardErrorMessage );
+          lProcess.Start();
+          if ( 0 != lProcess.ExitCode ) throw new InstallException( lProcess.StandardErrorMessage );
+        }
       }
       catch ( InstallException ){ throw; }
       catch ( Exception e )
